@@ -458,6 +458,10 @@ namespace BrivaLia
 
 			objFont.Dispose();
 			objBrush.Dispose();
+			objStringFormat.Dispose();
+			objStringFormatVertical.Dispose();
+			objStringFormatRight.Dispose();
+			objStringFormatCenter.Dispose();
 		}
 		private
 		void
