@@ -13,13 +13,13 @@ namespace BrivaLia
 	public class PingMonitor : System.Windows.Forms.UserControl
 	{
 		private const int	m_iGap = 8;
-		private const int	m_ciDotsPetPoint = 3;
+		private const int	m_ciDotsPerPoint = 3;
 		private const int	m_iXLeftBorder = 40;
 		private const int	m_iXRightBorder = 100;
 		private const int	m_iXRightText = 5;
 		private const int	m_iYTopBorder = 10;
 		private const int	m_iYBottomBorder = 20;
-		private const int	m_ciDateWitdh = 120;
+		private const int	m_ciDateWidth = 120;
 		/// <summary>
 		/// Required designer variable.
 		/// </summary>
@@ -237,7 +237,7 @@ namespace BrivaLia
 			// Capacity is the plot width over 3 pixels per point. For the default width of 208
 			// that is (208 - 40 - 100) / 3 = 22 points. If the control is too narrow, the last
 			// positive capacity is kept, starting at 10.
-			int iMaxValues = (ClientRectangle.Width-m_iXLeftBorder-m_iXRightBorder)/m_ciDotsPetPoint;
+			int iMaxValues = (ClientRectangle.Width-m_iXLeftBorder-m_iXRightBorder)/m_ciDotsPerPoint;
 			if( iMaxValues > 0 )
 			{
 				m_iMaxValuesOLD = iMaxValues;
@@ -284,7 +284,7 @@ namespace BrivaLia
 			// The grid phase moves 3 pixels per sample and wraps by the 8-pixel grid gap, so the
 			// vertical grid lines scroll with the trace. From 0 it goes 3, 6, 9→1, 4, 7, 10→2, and
 			// stays within 1..8.
-			m_iOffset = m_iOffset + m_ciDotsPetPoint;
+			m_iOffset = m_iOffset + m_ciDotsPerPoint;
 			if( m_iOffset > m_iGap )
 			{
 				m_iOffset -= m_iGap;
@@ -401,8 +401,8 @@ namespace BrivaLia
 			DateTime objNow = DateTime.Now;
 			// The span is the point capacity times the sample interval. For example, 22 × 1000 ms
 			// gives 22 seconds. When it reaches a whole day, dates are shown instead of times.
-			DateTime objBEgin = objNow.AddMilliseconds( -( m_iMaxValuesOLD * m_iMSecInterval) );
-			TimeSpan objSpan = objNow-objBEgin;
+			DateTime objBegin = objNow.AddMilliseconds( -( m_iMaxValuesOLD * m_iMSecInterval) );
+			TimeSpan objSpan = objNow-objBegin;
 			bool boolDate = false;
 			if( objSpan.TotalDays >= 1 )
 			{
@@ -412,7 +412,7 @@ namespace BrivaLia
 			Rectangle	objRectangleNow = new Rectangle(
 				ClientRectangle.Width - 220,
 				ClientRectangle.Height - 17,
-				m_ciDateWitdh,
+				m_ciDateWidth,
 				12
 				);
 			string	strNow;
@@ -435,17 +435,17 @@ namespace BrivaLia
 			Rectangle	objRectangleBegin = new Rectangle(
 				ClientRectangle.Left + m_iXLeftBorder,
 				ClientRectangle.Height - 17,
-				m_ciDateWitdh,
+				m_ciDateWidth,
 				12
 				);
 			string	strBegin;
 			if( boolDate )
 			{
-				strBegin = objBEgin.ToShortDateString();
+				strBegin = objBegin.ToShortDateString();
 			}
 			else
 			{
-				strBegin = objBEgin.ToLongTimeString();
+				strBegin = objBegin.ToLongTimeString();
 			}
 
 			objGraphics.DrawString(
@@ -475,7 +475,7 @@ namespace BrivaLia
 			}
 
 			int	CountOfValue = m_listValues.Count;
-			int iGap = CountOfValue*m_ciDotsPetPoint;
+			int iGap = CountOfValue*m_ciDotsPerPoint;
 
 			Rectangle	objRectangle = new Rectangle(
 				ClientRectangle.Left + m_iXLeftBorder,
@@ -496,8 +496,8 @@ namespace BrivaLia
 				int	iNextValueY = objRectangle.Top + objRectangle.Height - (int)m_listValues[i+1]*objRectangle.Height/m_iMaxValue;
 				// Points are laid out right-aligned, 3 pixels apart. With 22 values the first is
 				// at Right - 66 and the last at Right - 3.
-				int	iCurValueX = objRectangle.Right - iGap + i*m_ciDotsPetPoint;
-				int	iNextValueX = objRectangle.Right - iGap + (i+1)*m_ciDotsPetPoint;
+				int	iCurValueX = objRectangle.Right - iGap + i*m_ciDotsPerPoint;
+				int	iNextValueX = objRectangle.Right - iGap + (i+1)*m_ciDotsPerPoint;
 				objGraphics.DrawLine(
 					Pens.LawnGreen,
 					iCurValueX,
