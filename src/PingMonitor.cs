@@ -349,9 +349,9 @@ namespace BrivaLia
 				objStringFormatVertical
 				);
 			objGraphics.EndContainer( savePage );
-			StringFormat objStringFormatRight = new StringFormat();
-			objStringFormatRight.Alignment = StringAlignment.Near;
-			objStringFormatRight.LineAlignment = StringAlignment.Center;
+			StringFormat objStringFormatNear = new StringFormat();
+			objStringFormatNear.Alignment = StringAlignment.Near;
+			objStringFormatNear.LineAlignment = StringAlignment.Center;
 			Rectangle	objRectanglePSent = new Rectangle(
 				ClientRectangle.Width - 92,
 				ClientRectangle.Height-17-34,
@@ -364,7 +364,7 @@ namespace BrivaLia
 				objFont,
 				objBrush,
 				objRectanglePSent,
-				objStringFormatRight
+				objStringFormatNear
 				);
 			Rectangle	objRectanglePRcv = new Rectangle(
 				ClientRectangle.Width - 92,
@@ -378,7 +378,7 @@ namespace BrivaLia
 				objFont,
 				objBrush,
 				objRectanglePRcv,
-				objStringFormatRight
+				objStringFormatNear
 				);
 			Rectangle	objRectanglePL = new Rectangle(
 				ClientRectangle.Width - 92,
@@ -392,11 +392,11 @@ namespace BrivaLia
 				objFont,
 				objBrush,
 				objRectanglePL,
-				objStringFormatRight
+				objStringFormatNear
 				);
-			StringFormat	objStringFormatCenter = new StringFormat();
-			objStringFormatCenter.Alignment = StringAlignment.Far;
-			objStringFormatCenter.LineAlignment = StringAlignment.Center;
+			StringFormat	objStringFormatFar = new StringFormat();
+			objStringFormatFar.Alignment = StringAlignment.Far;
+			objStringFormatFar.LineAlignment = StringAlignment.Center;
 			
 			DateTime objNow = DateTime.Now;
 			// The span is the point capacity times the sample interval. For example, 22 × 1000 ms
@@ -430,7 +430,7 @@ namespace BrivaLia
 				objFont,
 				objBrush,
 				objRectangleNow,
-				objStringFormatCenter
+				objStringFormatFar
 				);
 			Rectangle	objRectangleBegin = new Rectangle(
 				ClientRectangle.Left + m_iXLeftBorder,
@@ -453,15 +453,15 @@ namespace BrivaLia
 				objFont,
 				objBrush,
 				objRectangleBegin,
-				objStringFormatRight
+				objStringFormatNear
 				);
 
 			objFont.Dispose();
 			objBrush.Dispose();
 			objStringFormat.Dispose();
 			objStringFormatVertical.Dispose();
-			objStringFormatRight.Dispose();
-			objStringFormatCenter.Dispose();
+			objStringFormatNear.Dispose();
+			objStringFormatFar.Dispose();
 		}
 		private
 		void
