@@ -41,7 +41,7 @@ namespace BrivaLia
 		public int m_iPacketSent = 0;
 		public int m_iPacketReceived = 0;
 		public int m_iPacketLostPerc = 0;
-		private int m_iMaxValuesOLD = 10;
+		private int m_iMaxValues = 10;
 
 		public PingMonitor()
 		{
@@ -227,7 +227,7 @@ namespace BrivaLia
 		GetMaxValues(
 			)
 		{
-			return m_iMaxValuesOLD;
+			return m_iMaxValues;
 		}
 		private
 		void
@@ -240,11 +240,11 @@ namespace BrivaLia
 			int iMaxValues = (ClientRectangle.Width-m_iXLeftBorder-m_iXRightBorder)/m_ciDotsPerPoint;
 			if( iMaxValues > 0 )
 			{
-				m_iMaxValuesOLD = iMaxValues;
+				m_iMaxValues = iMaxValues;
 			}
 			else
 			{
-				iMaxValues = m_iMaxValuesOLD;
+				iMaxValues = m_iMaxValues;
 			}
 			if( m_listValues.Count > iMaxValues )
 			{
@@ -401,7 +401,7 @@ namespace BrivaLia
 			DateTime objNow = DateTime.Now;
 			// The span is the point capacity times the sample interval. For example, 22 × 1000 ms
 			// gives 22 seconds. When it reaches a whole day, dates are shown instead of times.
-			DateTime objBegin = objNow.AddMilliseconds( -( m_iMaxValuesOLD * m_iMSecInterval) );
+			DateTime objBegin = objNow.AddMilliseconds( -( m_iMaxValues * m_iMSecInterval) );
 			TimeSpan objSpan = objNow-objBegin;
 			bool boolDate = false;
 			if( objSpan.TotalDays >= 1 )
