@@ -474,8 +474,8 @@ namespace BrivaLia
 				return;
 			}
 
-			int	CountOfValue = m_listValues.Count;
-			int iGap = CountOfValue*m_ciDotsPerPoint;
+			int	iCountOfValues = m_listValues.Count;
+			int iValuesWidth = iCountOfValues*m_ciDotsPerPoint;
 
 			Rectangle	objRectangle = new Rectangle(
 				ClientRectangle.Left + m_iXLeftBorder,
@@ -487,7 +487,7 @@ namespace BrivaLia
 			{
 				return;
 			}
-			for( int i=0; i<CountOfValue-1; i++)
+			for( int i=0; i<iCountOfValues-1; i++)
 			{
 				// A value equal to the scale maximum lands on the top edge and 0 lands on the
 				// bottom. The multiply happens before the integer divide, so small values are not
@@ -496,8 +496,8 @@ namespace BrivaLia
 				int	iNextValueY = objRectangle.Top + objRectangle.Height - (int)m_listValues[i+1]*objRectangle.Height/m_iMaxValue;
 				// Points are laid out right-aligned, 3 pixels apart. With 22 values the first is
 				// at Right - 66 and the last at Right - 3.
-				int	iCurValueX = objRectangle.Right - iGap + i*m_ciDotsPerPoint;
-				int	iNextValueX = objRectangle.Right - iGap + (i+1)*m_ciDotsPerPoint;
+				int	iCurValueX = objRectangle.Right - iValuesWidth + i*m_ciDotsPerPoint;
+				int	iNextValueX = objRectangle.Right - iValuesWidth + (i+1)*m_ciDotsPerPoint;
 				objGraphics.DrawLine(
 					Pens.LawnGreen,
 					iCurValueX,
