@@ -336,7 +336,7 @@ namespace BrivaLia
 			// The container saves the transform. Rotating 180° with vertical text makes the
 			// average read bottom-to-top, and EndContainer restores the transform so later text is
 			// drawn normally.
-			System.Drawing.Drawing2D.GraphicsContainer savePage = objGraphics.BeginContainer();
+			GraphicsContainer objContainer = objGraphics.BeginContainer();
 			objGraphics.TranslateTransform( m_iXLeftBorder + 2
 				, objRectangle.Height + 28
 				);
@@ -348,7 +348,7 @@ namespace BrivaLia
 				objRectangle,
 				objStringFormatVertical
 				);
-			objGraphics.EndContainer( savePage );
+			objGraphics.EndContainer( objContainer );
 			StringFormat objStringFormatNear = new StringFormat();
 			objStringFormatNear.Alignment = StringAlignment.Near;
 			objStringFormatNear.LineAlignment = StringAlignment.Center;
